@@ -1,0 +1,34 @@
+using System;
+using System.Globalization;
+using System.Windows.Data;
+
+namespace Eldanix.XProtectIntegration.SmartClientPlugin.Converters
+{
+    internal class FeedSourceConverter : IMultiValueConverter
+    {
+        /// <summary>
+        ///     Converts source values to a value for the binding target in order to preview the pictures.
+        /// </summary>
+        /// <returns>
+        ///     A converted value.
+        /// </returns>
+        public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
+        {
+            object out1 = values[0];
+            object out2 = values[1];
+            var useOriginalSource = (bool)values[2];
+
+            if (!useOriginalSource)
+            {
+                return out2;
+            }
+
+            return out1;
+        }
+
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}
