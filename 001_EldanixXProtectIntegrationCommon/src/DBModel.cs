@@ -778,5 +778,412 @@ namespace Eldanix.XProtectIntegration.Common
 			entity.Model = null;
 		}
 	}
+	
+	[global::System.Data.Linq.Mapping.TableAttribute()]
+	public class Site : INotifyPropertyChanging, INotifyPropertyChanged
+	{
+		private static PropertyChangingEventArgs emptyChangingEventArgs = new PropertyChangingEventArgs(String.Empty);
+		private int _Id;
+		private string _Name;
+		private EntitySet<BlackList> _BlackList;
+
+		public Site()
+		{
+			this._BlackList = new EntitySet<BlackList>(new Action<BlackList>(this.attach_BlackList), new Action<BlackList>(this.detach_BlackList));
+		}
+
+		[global::System.Data.Linq.Mapping.ColumnAttribute(Storage="_Id", AutoSync=AutoSync.OnInsert, DbType="Int NOT NULL IDENTITY", IsPrimaryKey=true, IsDbGenerated=true)]
+		public int Id
+		{
+			get
+			{
+				return this._Id;
+			}
+			set
+			{
+				if ((this._Id != value))
+				{
+					this.SendPropertyChanging();
+					this._Id = value;
+					this.SendPropertyChanged("Id");
+				}
+			}
+		}
+		
+		[global::System.Data.Linq.Mapping.ColumnAttribute(Storage="_Name", DbType="NVarChar(100) NOT NULL", CanBeNull=false)]
+		public string Name
+		{
+			get
+			{
+				return this._Name;
+			}
+			set
+			{
+				if ((this._Name != value))
+				{
+					this.SendPropertyChanging();
+					this._Name = value;
+					this.SendPropertyChanged("Name");
+				}
+			}
+		}
+		
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="4", Storage="_BlackList", ThisKey="Id", OtherKey="SiteId", DeleteRule="NO ACTION")]
+		public EntitySet<BlackList> BlackList
+		{
+			get
+			{
+				return this._BlackList;
+			}
+			set
+			{
+				this._BlackList.Assign(value);
+			}
+		}
+		
+		public event PropertyChangingEventHandler PropertyChanging;
+		
+		public event PropertyChangedEventHandler PropertyChanged;
+		
+		protected virtual void SendPropertyChanging()
+		{
+			if ((this.PropertyChanging != null))
+			{
+				this.PropertyChanging(this, emptyChangingEventArgs);
+			}
+		}
+		
+		protected virtual void SendPropertyChanged(String propertyName)
+		{
+			if ((this.PropertyChanged != null))
+			{
+				this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+			}
+		}
+		
+		private void attach_BlackList(BlackList entity)
+		{
+			this.SendPropertyChanging();
+			entity.Site = this;
+		}
+		
+		private void detach_BlackList(BlackList entity)
+		{
+			this.SendPropertyChanging();
+			entity.Site = null;
+		}
+	}
+	
+	[global::System.Data.Linq.Mapping.TableAttribute()]
+	public class PlateStatus : INotifyPropertyChanging, INotifyPropertyChanged
+	{
+		private static PropertyChangingEventArgs emptyChangingEventArgs = new PropertyChangingEventArgs(String.Empty);
+		private int _Id;
+		private string _Name;
+		private EntitySet<BlackList> _BlackList;
+
+		public PlateStatus()
+		{
+			this._BlackList = new EntitySet<BlackList>(new Action<BlackList>(this.attach_BlackList), new Action<BlackList>(this.detach_BlackList));
+		}
+
+		[global::System.Data.Linq.Mapping.ColumnAttribute(Storage="_Id", AutoSync=AutoSync.OnInsert, DbType="Int NOT NULL IDENTITY", IsPrimaryKey=true, IsDbGenerated=true)]
+		public int Id
+		{
+			get
+			{
+				return this._Id;
+			}
+			set
+			{
+				if ((this._Id != value))
+				{
+					this.SendPropertyChanging();
+					this._Id = value;
+					this.SendPropertyChanged("Id");
+				}
+			}
+		}
+		
+		[global::System.Data.Linq.Mapping.ColumnAttribute(Storage="_Name", DbType="NVarChar(100) NOT NULL", CanBeNull=false)]
+		public string Name
+		{
+			get
+			{
+				return this._Name;
+			}
+			set
+			{
+				if ((this._Name != value))
+				{
+					this.SendPropertyChanging();
+					this._Name = value;
+					this.SendPropertyChanged("Name");
+				}
+			}
+		}
+		
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="3", Storage="_BlackList", ThisKey="Id", OtherKey="PlateStatusId", DeleteRule="NO ACTION")]
+		public EntitySet<BlackList> BlackList
+		{
+			get
+			{
+				return this._BlackList;
+			}
+			set
+			{
+				this._BlackList.Assign(value);
+			}
+		}
+		
+		public event PropertyChangingEventHandler PropertyChanging;
+		
+		public event PropertyChangedEventHandler PropertyChanged;
+		
+		protected virtual void SendPropertyChanging()
+		{
+			if ((this.PropertyChanging != null))
+			{
+				this.PropertyChanging(this, emptyChangingEventArgs);
+			}
+		}
+		
+		protected virtual void SendPropertyChanged(String propertyName)
+		{
+			if ((this.PropertyChanged != null))
+			{
+				this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+			}
+		}
+		
+		private void attach_BlackList(BlackList entity)
+		{
+			this.SendPropertyChanging();
+			entity.PlateStatus = this;
+		}
+		
+		private void detach_BlackList(BlackList entity)
+		{
+			this.SendPropertyChanging();
+			entity.PlateStatus = null;
+		}
+	}
+	
+	[global::System.Data.Linq.Mapping.TableAttribute()]
+	public class VehicleColor : INotifyPropertyChanging, INotifyPropertyChanged
+	{
+		private static PropertyChangingEventArgs emptyChangingEventArgs = new PropertyChangingEventArgs(String.Empty);
+		private int _Id;
+		private string _Name;
+		private EntitySet<BlackList> _BlackList;
+
+		public VehicleColor()
+		{
+			this._BlackList = new EntitySet<BlackList>(new Action<BlackList>(this.attach_BlackList), new Action<BlackList>(this.detach_BlackList));
+		}
+
+		[global::System.Data.Linq.Mapping.ColumnAttribute(Storage="_Id", AutoSync=AutoSync.OnInsert, DbType="Int NOT NULL IDENTITY", IsPrimaryKey=true, IsDbGenerated=true)]
+		public int Id
+		{
+			get
+			{
+				return this._Id;
+			}
+			set
+			{
+				if ((this._Id != value))
+				{
+					this.SendPropertyChanging();
+					this._Id = value;
+					this.SendPropertyChanged("Id");
+				}
+			}
+		}
+		
+		[global::System.Data.Linq.Mapping.ColumnAttribute(Storage="_Name", DbType="NVarChar(100) NOT NULL", CanBeNull=false)]
+		public string Name
+		{
+			get
+			{
+				return this._Name;
+			}
+			set
+			{
+				if ((this._Name != value))
+				{
+					this.SendPropertyChanging();
+					this._Name = value;
+					this.SendPropertyChanged("Name");
+				}
+			}
+		}
+		
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="5", Storage="_BlackList", ThisKey="Id", OtherKey="VehicleColorId", DeleteRule="NO ACTION")]
+		public EntitySet<BlackList> BlackList
+		{
+			get
+			{
+				return this._BlackList;
+			}
+			set
+			{
+				this._BlackList.Assign(value);
+			}
+		}
+		
+		public event PropertyChangingEventHandler PropertyChanging;
+		
+		public event PropertyChangedEventHandler PropertyChanged;
+		
+		protected virtual void SendPropertyChanging()
+		{
+			if ((this.PropertyChanging != null))
+			{
+				this.PropertyChanging(this, emptyChangingEventArgs);
+			}
+		}
+		
+		protected virtual void SendPropertyChanged(String propertyName)
+		{
+			if ((this.PropertyChanged != null))
+			{
+				this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+			}
+		}
+		
+		private void attach_BlackList(BlackList entity)
+		{
+			this.SendPropertyChanging();
+			entity.VehicleColor = this;
+		}
+		
+		private void detach_BlackList(BlackList entity)
+		{
+			this.SendPropertyChanging();
+			entity.VehicleColor = null;
+		}
+	}
+	
+	[global::System.Data.Linq.Mapping.TableAttribute()]
+	public class VehicleMake : INotifyPropertyChanging, INotifyPropertyChanged
+	{
+		private static PropertyChangingEventArgs emptyChangingEventArgs = new PropertyChangingEventArgs(String.Empty);
+		private int _Id;
+		private string _Name;
+		private EntitySet<BlackList> _BlackList;
+		private EntitySet<Model> _Model;
+
+		public VehicleMake()
+		{
+			this._BlackList = new EntitySet<BlackList>(new Action<BlackList>(this.attach_BlackList), new Action<BlackList>(this.detach_BlackList));
+			this._Model = new EntitySet<Model>(new Action<Model>(this.attach_Model), new Action<Model>(this.detach_Model));
+		}
+
+		[global::System.Data.Linq.Mapping.ColumnAttribute(Storage="_Id", AutoSync=AutoSync.OnInsert, DbType="Int NOT NULL IDENTITY", IsPrimaryKey=true, IsDbGenerated=true)]
+		public int Id
+		{
+			get
+			{
+				return this._Id;
+			}
+			set
+			{
+				if ((this._Id != value))
+				{
+					this.SendPropertyChanging();
+					this._Id = value;
+					this.SendPropertyChanged("Id");
+				}
+			}
+		}
+		
+		[global::System.Data.Linq.Mapping.ColumnAttribute(Storage="_Name", DbType="NVarChar(100) NOT NULL", CanBeNull=false)]
+		public string Name
+		{
+			get
+			{
+				return this._Name;
+			}
+			set
+			{
+				if ((this._Name != value))
+				{
+					this.SendPropertyChanging();
+					this._Name = value;
+					this.SendPropertyChanged("Name");
+				}
+			}
+		}
+		
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="6", Storage="_BlackList", ThisKey="Id", OtherKey="VehicleMakeId", DeleteRule="NO ACTION")]
+		public EntitySet<BlackList> BlackList
+		{
+			get
+			{
+				return this._BlackList;
+			}
+			set
+			{
+				this._BlackList.Assign(value);
+			}
+		}
+		
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="11", Storage="_Model", ThisKey="Id", OtherKey="VehicleMakeId", DeleteRule="NO ACTION")]
+		public EntitySet<Model> Model
+		{
+			get
+			{
+				return this._Model;
+			}
+			set
+			{
+				this._Model.Assign(value);
+			}
+		}
+		
+		public event PropertyChangingEventHandler PropertyChanging;
+		
+		public event PropertyChangedEventHandler PropertyChanged;
+		
+		protected virtual void SendPropertyChanging()
+		{
+			if ((this.PropertyChanging != null))
+			{
+				this.PropertyChanging(this, emptyChangingEventArgs);
+			}
+		}
+		
+		protected virtual void SendPropertyChanged(String propertyName)
+		{
+			if ((this.PropertyChanged != null))
+			{
+				this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+			}
+		}
+		
+		private void attach_BlackList(BlackList entity)
+		{
+			this.SendPropertyChanging();
+			entity.VehicleMake = this;
+		}
+		
+		private void detach_BlackList(BlackList entity)
+		{
+			this.SendPropertyChanging();
+			entity.VehicleMake = null;
+		}
+		
+		private void attach_Model(Model entity)
+		{
+			this.SendPropertyChanging();
+			entity.VehicleMake = this;
+		}
+		
+		private void detach_Model(Model entity)
+		{
+			this.SendPropertyChanging();
+			entity.VehicleMake = null;
+		}
+	}
 }
 #pragma warning restore 1591

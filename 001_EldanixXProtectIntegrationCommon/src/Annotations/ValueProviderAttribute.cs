@@ -15,6 +15,18 @@ namespace Eldanix.XProtectIntegration.Common.Annotations
     [AttributeUsage(AttributeTargets.Parameter, Inherited = true)]
     public sealed class InstantHandleAttribute : Attribute { }
 
+    /// <summary>
+    /// Base of the view and partial-view markers below; a parameter carrying it names a path.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Parameter)]
+    public class PathReferenceAttribute : Attribute { }
+
+    /// <summary>
+    /// Marks the method that raises PropertyChanged for the property named in its argument.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute { }
+
     [AttributeUsage(AttributeTargets.Method, Inherited = true)]
     public sealed class PureAttribute : Attribute { }
 
