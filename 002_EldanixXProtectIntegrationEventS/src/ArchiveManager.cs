@@ -98,8 +98,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
                                     {
                                         var start = item.LprStartDateUtc;
                                         var end = item.LprEndDateUtc;
-                                        var inRange = start >= startShortUtc && start <= endShortUtc ||
-                                                     end >= startShortUtc && end <= endShortUtc;
+                                        var inRange = start <= endShortUtc && end >= startShortUtc;
                                         return inRange;
                     })
                     .OrderByDescending(item => item.LprStartDateUtc)
