@@ -55,6 +55,9 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             catch (Exception e)
             {
                 Logger.LogError("Cannot accept new Lpr", e);
+                // A read that could not be stored must not stay pending in the context for the next one.
+                DisposeDataContext();
+                InitDataContext();
                 throw new WebFaultException<string>(e.Message, System.Net.HttpStatusCode.MethodNotAllowed);
             }
         }

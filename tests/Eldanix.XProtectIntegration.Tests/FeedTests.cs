@@ -49,6 +49,17 @@ namespace Eldanix.XProtectIntegration.Tests
         }
 
         [Fact]
+        public void ReadThatCannotBeStoredIsRefusedAndTheNextOneIsStored()
+        {
+            var incomplete = new System.Net.Http.MultipartFormDataContent("----LprBoundary-incomplete");
+            incomplete.Add(new System.Net.Http.StringContent("BAD001"), "LPID");
+            Assert.False(server.Client.PostAsync("lpr/Add", incomplete).Result.IsSuccessStatusCode);
+
+            Assert.Equal(HttpStatusCode.OK, server.PostLpr("GOOD001", DateTime.UtcNow).StatusCode);
+            Assert.Equal("GOOD001", NotificationService.LastLprsQueue.Last().LpId);
+        }
+
+        [Fact]
         public void FeedGivesTheReadsAfterTheGivenOneAmongTheLastFifty()
         {
             server.PostLpr("FEED101", DateTime.UtcNow);
