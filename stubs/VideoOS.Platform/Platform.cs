@@ -10,6 +10,7 @@ using System.Configuration;
 using System.Drawing;
 using System.Linq;
 using VideoOS.Platform.Background;
+using VideoOS.Platform.Client;
 using VideoOS.Platform.Data;
 using VideoOS.Platform.Messaging;
 
@@ -62,6 +63,9 @@ namespace VideoOS.Platform
         public abstract Image Icon { get; }
         public virtual string VersionString => "1.0";
         public virtual List<BackgroundPlugin> BackgroundPlugins => new List<BackgroundPlugin>();
+        public virtual List<ViewItemPlugin> ViewItemPlugins => new List<ViewItemPlugin>();
+        public virtual List<SidePanelPlugin> SidePanelPlugins => new List<SidePanelPlugin>();
+        public virtual List<WorkSpacePlugin> WorkSpacePlugins => new List<WorkSpacePlugin>();
 
         public abstract void Init();
 

@@ -1,0 +1,9 @@
+using System;
+
+namespace Eldanix.XProtectIntegration.SmartClientPlugin
+{
+    internal interface IRequestClose
+    {
+        event EventHandler<DialogResultEventArgs> RequestClose;
+    }
+}
