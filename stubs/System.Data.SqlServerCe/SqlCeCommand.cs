@@ -85,11 +85,6 @@ namespace System.Data.SqlServerCe
             return new SqliteParameter();
         }
 
-        public new SqlCeDataReader ExecuteReader()
-        {
-            return (SqlCeDataReader)ExecuteDbDataReader(CommandBehavior.Default);
-        }
-
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
         {
             return new SqlCeDataReader(ToSqlite() ?? new SqliteCommand("SELECT 0 WHERE 0", connection.Inner), behavior);

@@ -18,17 +18,12 @@ namespace VideoOS.Platform
 {
     public enum EnvironmentType
     {
-        Service,
-        SmartClient,
-        Administration,
-        Standalone
+        Service
     }
 
     public enum FolderType
     {
-        No,
-        SystemDefined,
-        UserDefined
+        No
     }
 
     public static class Kind

@@ -32,7 +32,7 @@ namespace Eldanix.XProtectIntegration.Tests
         }
 
         [Theory]
-        [InlineData("Levels", "A1", null, "Page Levels does not exist")]
+        [InlineData("Levels", null, null, "Page Levels does not exist")]
         [InlineData("Sites", "A3", "1", "contains dublicate Id")]
         [InlineData("PlateStatuses", "A2", "one", "Cannot parse Id")]
         [InlineData("VehicleColors", "A2", "0", "Cannot parse Id")]
@@ -43,7 +43,7 @@ namespace Eldanix.XProtectIntegration.Tests
         {
             var sheet = Edited(workbook =>
             {
-                if (cells == "A1") workbook.Worksheets.Delete(page);
+                if (cells == null) workbook.Worksheets.Delete(page);
                 else workbook.Worksheets[page].Cells[cells].Value = value;
             });
 
