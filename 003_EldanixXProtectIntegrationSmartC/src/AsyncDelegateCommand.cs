@@ -7,31 +7,12 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin
     /// <summary>
     ///     Runs its action off the UI thread, then asks the UI to query the commands' state again.
     /// </summary>
-    internal class AsyncDelegateCommand : ICommand
+    internal class AsyncDelegateCommand : DelegateCommand
     {
-        private readonly Action execute;
-        private readonly Func<bool> canExecute;
-
         public AsyncDelegateCommand(Action execute, Func<bool> canExecute)
+            : base(_ => Task.Run(execute).ContinueWith(task => CommandManager.InvalidateRequerySuggested(), TaskScheduler.FromCurrentSynchronizationContext()),
+                   _ => canExecute())
         {
-            this.execute = execute;
-            this.canExecute = canExecute;
-        }
-
-        public event EventHandler CanExecuteChanged
-        {
-            add { CommandManager.RequerySuggested += value; }
-            remove { CommandManager.RequerySuggested -= value; }
-        }
-
-        public bool CanExecute(object parameter)
-        {
-            return canExecute();
-        }
-
-        public void Execute(object parameter)
-        {
-            Task.Run(execute).ContinueWith(_ => CommandManager.InvalidateRequerySuggested(), TaskScheduler.FromCurrentSynchronizationContext());
         }
     }
 }

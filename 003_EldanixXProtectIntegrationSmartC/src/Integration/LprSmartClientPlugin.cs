@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Reflection;
 using VideoOS.Platform;
 using VideoOS.Platform.Client;
 
@@ -15,8 +14,6 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.Integration
     {
         public static readonly Guid PluginId = new Guid("A6265281-5079-4FEC-BE5F-559CF2F34154");
 
-        private static readonly string version = Assembly.GetAssembly(typeof(LprSmartClientPlugin)).GetName().Version.ToString();
-
         private List<ViewItemPlugin> viewItemPlugins = new List<ViewItemPlugin>();
         private List<SidePanelPlugin> sidePanelPlugins = new List<SidePanelPlugin>();
         private List<WorkSpacePlugin> workSpacePlugins = new List<WorkSpacePlugin>();
@@ -26,8 +23,6 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.Integration
         public override string Name => "Eldanix LPR";
 
         public override Image Icon => null;
-
-        public override string VersionString => version;
 
         public override List<ViewItemPlugin> ViewItemPlugins => viewItemPlugins;
 
