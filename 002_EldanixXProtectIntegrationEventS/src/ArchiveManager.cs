@@ -228,10 +228,10 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
         private void ArchiveActiveDatabase()
         {
             RequestBlockArchiving.WaitOne();
+            ArchiveInfo newArchive = null;
             try {
             OnArchivingStarting();
             var active = GetActive();
-            ArchiveInfo newArchive;
 
             using (var context = EldanixServiceBase.CreateAndInitDataContext(active.ConnectionString))
             {
@@ -247,9 +247,9 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
 
                 using (var connection = new SqlCeConnection(newArchive.ConnectionString))
                 {
-                    connection.Open();
                     using (var transaction = new TransactionScope())
                     {
+                        connection.Open();
                         InsertValues(connection, "Site", (command, table) => InsertIdNameTable(command, table, masterData.Sites));
                         InsertValues(connection, "Level", (command, table) => InsertIdNameTable(command, table, masterData.Levels));
                         InsertValues(connection, "PlateStatus", (command, table) => InsertIdNameTable(command, table, masterData.PlateStatuses));
@@ -264,6 +264,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
                         catch (Exception exception)
                         {
                             logger.LogError("Cannot migrate Black List LPRs", exception);
+                            throw;
                         }
                         transaction.Complete();
                     }
@@ -287,6 +288,14 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             
             Flush();
             }
+            catch
+            {
+                if (newArchive != null && !archives.Contains(newArchive))
+                {
+                    File.Delete(Path.Combine(WorkingFolder, newArchive.DatabaseName));
+                }
+                throw;
+            }
             finally
             {
                 OnArchivingFinished();
@@ -303,8 +312,9 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             var databaseName = GetNextDatabaseName();
             var filePath = Path.Combine(WorkingFolder, databaseName);
             using (var targetFile = new FileStream(filePath, FileMode.Create))
+            using (var emptyDatabase = Assembly.GetExecutingAssembly().GetManifestResourceStream("Eldanix.XProtectIntegration.EventServerPlugin.LprDatabaseEmpty.sdf"))
             {
-                Assembly.GetExecutingAssembly().GetManifestResourceStream("Eldanix.XProtectIntegration.EventServerPlugin.LprDatabaseEmpty.sdf").CopyTo(targetFile);
+                emptyDatabase.CopyTo(targetFile);
             }
             return databaseName;
         }
@@ -422,7 +432,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
                         }
                     });
                 });
-            return values.SelectMany(item => item.Childs).Max(item => item.Id);
+            return values.SelectMany(item => item.Childs).Select(item => item.Id).DefaultIfEmpty(1).Max();
         }
 
         private void InsertValues(SqlCeConnection connection, string tableName, Func<SqlCeCommand, string, int> executeInsert)

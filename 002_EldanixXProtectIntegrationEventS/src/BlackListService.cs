@@ -47,6 +47,8 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
                     }
                     catch(Exception ex)
                     {
+                        DisposeDataContext();
+                        InitDataContext();
                         throw new WebFaultException<string>(ex.Message, HttpStatusCode.Conflict);
                     }
                 }
@@ -121,24 +123,26 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
                 {
                     throw new WebFaultException<string>($"LPR {lpr} is already exist on the black list", HttpStatusCode.Conflict);
                 }
-                currentItem.CrimeTime = crimeTime;
-                currentItem.Features = features;
-                currentItem.Level = DataContext.Level.Single(item => item.Id == levelId);
-                currentItem.Lpr = lpr;
-                currentItem.Model = DataContext.Model.Single(item => item.Id == modelId);
-                currentItem.PlateStatus = DataContext.PlateStatus.Single(item => item.Id == plateStatusId);
-                currentItem.Site = DataContext.Site.Single(item => item.Id == siteId);
-                currentItem.VehicleColor = DataContext.VehicleColor.Single(item => item.Id == vehicleColorId);
-                currentItem.VehicleMake = DataContext.VehicleMake.Single(item => item.Id == vehicleMakeId);
-                currentItem.GenerateAlarm = generateAlarm;
-
                 try
                 {
+                    currentItem.CrimeTime = crimeTime;
+                    currentItem.Features = features;
+                    currentItem.Level = DataContext.Level.Single(item => item.Id == levelId);
+                    currentItem.Lpr = lpr;
+                    currentItem.Model = DataContext.Model.Single(item => item.Id == modelId);
+                    currentItem.PlateStatus = DataContext.PlateStatus.Single(item => item.Id == plateStatusId);
+                    currentItem.Site = DataContext.Site.Single(item => item.Id == siteId);
+                    currentItem.VehicleColor = DataContext.VehicleColor.Single(item => item.Id == vehicleColorId);
+                    currentItem.VehicleMake = DataContext.VehicleMake.Single(item => item.Id == vehicleMakeId);
+                    currentItem.GenerateAlarm = generateAlarm;
+
                     DataContext.SubmitChanges();
                 }
                 catch (Exception ex)
                 {
                     Logger.LogError("Can't UpdateBlackListLpr", ex);
+                    DisposeDataContext();
+                    InitDataContext();
                     throw new WebFaultException<string>(ex.Message, HttpStatusCode.Conflict);
                 }
 

@@ -91,6 +91,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
                         catch (Exception ex)
                         {
                             Logger.LogError("Cannot search in archive: " + archiveRecord.DatabaseName, ex);
+                            actualOffset = 0;
                         }
 
                         subsequentOffset -= actualOffset;  // negative offset to skip all already listed items and take first item on the next library

@@ -136,6 +136,9 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
         {
             base.DisposeManagedResources();
 
+            ArchiveManager.Instance.ArchivingStarted -= ArchiveManagerArchivingStarted;
+            ArchiveManager.Instance.ArchivingFinished -= ArchiveManagerArchivingFinished;
+            ArchiveManager.Instance.ArchivingStarting -= ArchiveManagerArchivingStarting;
             DisposeDataContext();
             WaitArchiving.Dispose();
         }

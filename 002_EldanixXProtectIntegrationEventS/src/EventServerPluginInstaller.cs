@@ -247,6 +247,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             catch (ConfigurationErrorsException)
             {
                 Console.WriteLine("Error writing app settings");
+                throw;
             }
         }
 

@@ -123,11 +123,11 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             string val = cell.Value == null ? "" : cell.Value.ToString();
             if (!int.TryParse(val, out id) || id < 1)
             {
-                throw new ArgumentException("cell", string.Format("Cannot parse Id value in the Cell: {0}", cell.FullAddress));
+                throw new ArgumentException(string.Format("Cannot parse Id value in the Cell: {0}", cell.FullAddress), "cell");
             }
             if (result.Any(item => item.Id == id))
             {
-                throw new ArgumentException("cell", string.Format("Cell {0} contains dublicate Id", cell.FullAddress));
+                throw new ArgumentException(string.Format("Cell {0} contains dublicate Id", cell.FullAddress), "cell");
             }
 
             return id;
@@ -138,7 +138,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             string val = cell.Value == null ? "" : cell.Value.ToString();
             if (string.IsNullOrWhiteSpace(val))
             {
-                throw new ArgumentException("cell", string.Format("Cell {0} contains incorrect value. The value ca not be empty", cell.FullAddress));
+                throw new ArgumentException(string.Format("Cell {0} contains incorrect value. The value ca not be empty", cell.FullAddress), "cell");
             }
             return val;
         }
@@ -147,7 +147,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
         {
             List<IdName> result = new List<IdName>();
             Enumerable
-                .Range(2, worksheet.Dimension.Rows - 1)
+                .Range(2, (worksheet.Dimension?.Rows ?? 1) - 1)
                 .ToList()
                 .ForEach(row =>
                 {
@@ -166,7 +166,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
         {
             List<IdNameWithChilds> result = new List<IdNameWithChilds>();
             Enumerable
-                .Range(2, worksheet.Dimension.Rows - 1)
+                .Range(2, (worksheet.Dimension?.Rows ?? 1) - 1)
                 .ToList()
                 .ForEach(row =>
                 {
@@ -192,7 +192,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
                     {
                         if (result.LastOrDefault() == null)
                         {
-                            throw new ArgumentException("worksheet", string.Format("There is no VehicleMakes found for model with Id={0} ({1})", modelId, modelValue));
+                            throw new ArgumentException(string.Format("There is no VehicleMakes found for model with Id={0} ({1})", modelId, modelValue), "worksheet");
                         }
                         if (result.LastOrDefault().Childs != null)
                         {
@@ -212,7 +212,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             ExcelWorksheet worksheet = workbook.Worksheets[pageName];
             if (worksheet == null)
             {
-                throw new ArgumentException("pageName", string.Format("Page {0} does not exist", pageName));
+                throw new ArgumentException(string.Format("Page {0} does not exist", pageName), "pageName");
             }
             return worksheet;
         }

@@ -58,7 +58,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
                 // A read that could not be stored must not stay pending in the context for the next one.
                 DisposeDataContext();
                 InitDataContext();
-                throw new WebFaultException<string>(e.Message, System.Net.HttpStatusCode.MethodNotAllowed);
+                throw new WebFaultException<string>(e.Message, System.Net.HttpStatusCode.BadRequest);
             }
         }
 

@@ -19,6 +19,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
         ServiceHost dataHost;
         ServiceHost blackHost;
         ServiceHost notificationHost;
+        NotificationService notificationService;
 
         CancellationTokenSource cancellationTokenSource;
         object lockObject;
@@ -142,6 +143,9 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             {
                 notificationHost = null;
             }
+            host.Closed -= HostClosed;
+            host.Faulted -= HostClosed;
+            host.Abort();
         }
 
         ServiceHost StartNotificationService()
@@ -150,7 +154,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             try
             {
                 string addressForService = ConfigurationManager.AppSettings["EldanixManagementServiceAddress"].Replace("+", "localhost");
-                NotificationService service = new NotificationService();
+                NotificationService service = notificationService ?? (notificationService = new NotificationService());
 
                 ServiceHost host = new ServiceHost(service, new Uri(string.Format("{0}/{1}", addressForService, "Notifications")));
                 host.AddServiceEndpoint(typeof(IClientNotificationService), BindingFactory.CreateNotificationBinding(), "");

@@ -16,7 +16,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
     {
         private const int MaxQueueItems = 50;
         private static readonly IEldanixLogger Logger;
-        private readonly List<IClientCallback> CallbackChannels;
+        private readonly SynchronizedCollection<IClientCallback> CallbackChannels;
         private readonly Timer aliveTimer;
         private bool isImportMasterDataInProgress = false;
 
@@ -30,7 +30,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
 
         public NotificationService()
         {
-            this.CallbackChannels = new List<IClientCallback>();
+            this.CallbackChannels = new SynchronizedCollection<IClientCallback>();
 
             this.aliveTimer = new Timer(TimeSpan.FromSeconds(12).TotalMilliseconds);
             this.aliveTimer.Elapsed += this.AliveTimerElapsed;
@@ -130,7 +130,11 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
                         return;
                     }
 
-                    var subscribers = this.CallbackChannels.ToList();
+                    List<IClientCallback> subscribers;
+                    lock (this.CallbackChannels.SyncRoot)
+                    {
+                        subscribers = this.CallbackChannels.ToList();
+                    }
 
                     Action<IClientCallback> invokeAction =
                         (item) =>

@@ -210,6 +210,8 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
         private void WatchTimerElapsed(object sender, ElapsedEventArgs e)
         {
             DiskSpace = GetDiskFreeSpace();
+            if (DiskSpace < 0)
+                return; // no drive matches the working folder's root, so its free space is unknown
 
             if (DiskSpace <= databaseFileSize && allowRemoving)
             {

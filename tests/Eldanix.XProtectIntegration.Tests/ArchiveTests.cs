@@ -29,6 +29,9 @@ namespace Eldanix.XProtectIntegration.Tests
             server.PostLpr("ARC02", day.AddMinutes(1), ServerFixture.Jpeg(700000));
             server.PostLpr("ARC09", day.AddYears(1));
 
+            // A service that was disposed takes no part in archiving.
+            new FeedService(null).Dispose();
+
             using (var finished = new ManualResetEventSlim())
             {
                 EventHandler done = (sender, args) => finished.Set();

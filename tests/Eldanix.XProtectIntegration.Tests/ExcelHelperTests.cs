@@ -47,7 +47,9 @@ namespace Eldanix.XProtectIntegration.Tests
                 else workbook.Worksheets[page].Cells[cells].Value = value;
             });
 
-            Assert.Contains(message, Assert.Throws<ArgumentException>(() => ExcelHelper.MasterDataFromStream(sheet)).Message);
+            var refused = Assert.Throws<ArgumentException>(() => ExcelHelper.MasterDataFromStream(sheet));
+            Assert.Contains(message, refused.Message);
+            Assert.DoesNotContain(message, refused.ParamName);
         }
     }
 }

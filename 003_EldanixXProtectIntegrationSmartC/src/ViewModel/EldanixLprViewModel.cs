@@ -369,7 +369,7 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
 
         private void FeedReceiverStatusReceived(object sender, StatusReceivedEventArgs e)
         {
-            if (e.Status.DiskFreeSpace <= warningWhenLimitRaised)
+            if (e.Status.DiskFreeSpace >= 0 && e.Status.DiskFreeSpace <= warningWhenLimitRaised)
             {
                 if ((DateTime.Now - lastShowWarning).TotalMinutes > 60)
                 {
