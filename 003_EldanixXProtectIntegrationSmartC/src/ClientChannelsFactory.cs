@@ -59,6 +59,12 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin
         {
             base.DisposeManagedResources();
 
+            if (blackListChannelFactory?.State == CommunicationState.Opened)
+            {
+                blackListChannelFactory.Close();
+            }
+            blackListChannelFactory = null;
+
             if (channelFactory == null) return;
 
             if (channelFactory.State == CommunicationState.Opened)

@@ -104,6 +104,7 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin
             catch (ConfigurationErrorsException)
             {
                 Console.WriteLine("Error writing app settings");
+                throw;
             }
         }
 

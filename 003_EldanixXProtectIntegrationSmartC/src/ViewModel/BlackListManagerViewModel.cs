@@ -176,6 +176,19 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
                 {
                     wcfChannel.Close();
                 }
+                else
+                {
+                    wcfChannel.Abort();
+                }
+            }
+        }
+
+        private void RenewChannelIfFaulted()
+        {
+            if (((ICommunicationObject)channel).State == CommunicationState.Faulted)
+            {
+                DisposeChannel(channel);
+                channel = clientChannelsFactory.CreateBlackListServiceChannel();
             }
         }
 
@@ -191,6 +204,7 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
 
         private void RefreshMasterDataAndBlackLists(IBlackListService channelToUse = null)
         {
+            RenewChannelIfFaulted();
             channelToUse = channelToUse ?? channel;
 
             List<BlackListItemInfo> allBlackListLprs = null;
@@ -288,6 +302,7 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
 
         private void Remove(BlackListItemInfo blackLpr)
         {
+            RenewChannelIfFaulted();
             if (blackLpr.Id > 0)
             {
                 channel.DeleteBlackListLpr(blackLpr.Id);
@@ -297,6 +312,7 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
 
         private void Save(BlackListItemInfo blackLpr)
         {
+            RenewChannelIfFaulted();
             BlackListItemInfo updated;
             if (blackLpr.Id > 0)
             {
@@ -319,6 +335,7 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
 
         private void Undo(BlackListItemInfo blackLpr)
         {
+            RenewChannelIfFaulted();
             var updated = channel.GetBlackListLprById(blackLpr.Id);
             RefreshBlackLpr(blackLpr, updated);
             blackLpr.IsChanged = false;

@@ -104,6 +104,7 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
                 catch(Exception)
                 {
                     IsFeedInitialized = false;
+                    feedChannel = RenewIfFaulted(feedChannel);
                 }
             }            
             if (feedUpdateTimer != null)
@@ -285,12 +286,16 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
                 var commObject = (ICommunicationObject)channel;
                 if (commObject.State == CommunicationState.Opened)
                     commObject.Close();
+                else
+                    commObject.Abort();
             }
             if (feedChannel != null)
             {
                 var commObject = (ICommunicationObject)feedChannel;
                 if (commObject.State == CommunicationState.Opened)
                     commObject.Close();
+                else
+                    commObject.Abort();
             }
             feedChannel = null;
             channel = null; 
@@ -355,6 +360,15 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
         private void InitFeed()
         {
             feedChannel = clientChannelsFactory.CreateDataRetrieveServiceChannel();
+        }
+
+        private IDataRetrieveService RenewIfFaulted(IDataRetrieveService current)
+        {
+            var commObject = (ICommunicationObject)current;
+            if (commObject.State != CommunicationState.Faulted)
+                return current;
+            commObject.Abort();
+            return clientChannelsFactory.CreateDataRetrieveServiceChannel();
         }
 
         private void InitSearch()
@@ -442,6 +456,7 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
             }
             catch (Exception e)
             {
+                channel = RenewIfFaulted(channel);
                 ActivateWindow();
                 MessageBox.Show("Cannot search for LPRs. There is a problem with connecting to Event Server\n\r" + e.Message, "Eldanix Plugin", MessageBoxButton.OK, MessageBoxImage.Error);
             }

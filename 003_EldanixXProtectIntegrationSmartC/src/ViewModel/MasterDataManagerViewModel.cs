@@ -79,8 +79,7 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
                 {
                     using (var c = new WebClient())
                     {
-                        var s = c.OpenRead(masterDataUri);
-
+                        using (var s = c.OpenRead(masterDataUri))
                         using (var ms = ReadStream(s))
                         {
                             ms.Seek(0, SeekOrigin.Begin);
@@ -183,6 +182,9 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
             finally
             {
                 IsBusy = false;
+                if (channel != null)
+                    ((ICommunicationObject)channel).Abort();
+                channel = null;
             }
 
             InvokeInUIThread(() => MessageBox.Show(errorMessage, "Eldanix Plugin", MessageBoxButton.OK, MessageBoxImage.Error));
@@ -215,6 +217,9 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
             finally
             {
                 IsBusy = false;
+                if (channel != null)
+                    ((ICommunicationObject)channel).Abort();
+                channel = null;
             }
 
             InvokeInUIThread(() => MessageBox.Show(errorMessage, "Eldanix Plugin", MessageBoxButton.OK, MessageBoxImage.Error));
