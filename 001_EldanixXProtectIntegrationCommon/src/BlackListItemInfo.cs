@@ -97,15 +97,12 @@ namespace Eldanix.XProtectIntegration.Common
             }
         }
 
-        /// <summary>
-        /// Has no equality check, unlike the other setters, so every assignment raises
-        /// PropertyChanged and marks the entry changed, even when the value is the same.
-        /// </summary>
         public IdName Level
         {
             get { return level; }
             set
             {
+                if (Equals(value, level)) return;
                 level = value;
                 OnPropertyChanged();
             }

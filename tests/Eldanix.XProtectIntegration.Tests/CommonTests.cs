@@ -50,7 +50,7 @@ namespace Eldanix.XProtectIntegration.Tests
 
             entry.IsChanged = false;
             entry.Level = entry.Level;
-            Assert.True(entry.IsChanged);
+            Assert.False(entry.IsChanged);
         }
 
         [Fact]
