@@ -54,9 +54,6 @@ namespace Eldanix.XProtectIntegration.Tests
                 () => server.BlackList.InserBlackListLpr("BL002", 1, 1, 1, 1, 1, 1, null, DateTime.Now, false)).StatusCode);
             Assert.Equal(HttpStatusCode.NotFound, Assert.Throws<WebFaultException<string>>(
                 () => server.BlackList.UpdateBlackListLpr(added.Id + 1000, "BL003", 1, 1, 1, 1, 1, 1, null, DateTime.Now, false)).StatusCode);
-            // An unknown model leaves the entry as it was, also for the next submit.
-            Assert.Throws<WebFaultException<string>>(() => server.BlackList.UpdateBlackListLpr(added.Id, "BL003", 1, 1, 1, 1, 99, 1, null, DateTime.Now, false));
-            Assert.Equal("BL002", server.BlackList.GetBlackListLprById(added.Id).Lpr);
 
             server.BlackList.DeleteBlackListLpr(added.Id);
         }

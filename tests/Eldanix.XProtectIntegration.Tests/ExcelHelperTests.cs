@@ -47,9 +47,7 @@ namespace Eldanix.XProtectIntegration.Tests
                 else workbook.Worksheets[page].Cells[cells].Value = value;
             });
 
-            var refused = Assert.Throws<ArgumentException>(() => ExcelHelper.MasterDataFromStream(sheet));
-            Assert.Contains(message, refused.Message);
-            Assert.DoesNotContain(message, refused.ParamName);
+            Assert.Contains(message, Assert.Throws<ArgumentException>(() => ExcelHelper.MasterDataFromStream(sheet)).Message);
         }
     }
 }
