@@ -27,8 +27,8 @@ namespace Eldanix.XProtectIntegration.Common
             {
                 TransferMode = TransferMode.Streamed,
                 MaxBufferSize = int.MaxValue,
-                MaxReceivedMessageSize = 0x7fffffff,
-                MaxBufferPoolSize = 0x7fffffff,
+                MaxReceivedMessageSize = int.MaxValue,
+                MaxBufferPoolSize = int.MaxValue,
                 SendTimeout = TimeSpan.FromMinutes(2),
                 ReceiveTimeout = TimeSpan.FromMinutes(2)
             };

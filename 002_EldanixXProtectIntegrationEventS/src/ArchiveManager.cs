@@ -30,10 +30,10 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
         {
             logger = EldanixLogger.GetLogger(GetType());
 
-            ConnectionStringTemplate = ConfigurationManager.AppSettings["EldanixDatabaseConnection"];
-            WorkingFolder = ConfigurationManager.AppSettings["EldanixWorkingFolder"];
+            ConnectionStringTemplate = ConfigurationManager.AppSettings[Constants.DatabaseConnectionSettingName];
+            WorkingFolder = ConfigurationManager.AppSettings[Constants.ServerPluginWorkingFolderSettingName];
 
-            var usage = ConfigurationManager.AppSettings["DatabaseUsageLimit"];
+            var usage = ConfigurationManager.AppSettings[Constants.DatabaseUsageLimitSettingName];
             if (!int.TryParse(usage, out usageLimit))
             {
                 usageLimit = 80;
@@ -159,7 +159,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
                     .FirstOrDefault(item => File.Exists(Path.Combine(WorkingFolder, item.DatabaseName)));
                 if (existed == null)
                 {
-                    var databaseName = File.Exists(Path.Combine(WorkingFolder, "LprDatabase.sdf")) ? "LprDatabase.sdf" : CreateNewFile();
+                    var databaseName = File.Exists(Path.Combine(WorkingFolder, Constants.DefaultDatabaseName)) ? Constants.DefaultDatabaseName : CreateNewFile();
                     var newArchive = new ArchiveInfo
                     {
                         DatabaseName = databaseName,
@@ -304,7 +304,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
 
         private string ConcatNewName(string seed)
         {
-            return string.Format("{0}_{1}.sdf", Path.GetFileNameWithoutExtension("LprDatabase.sdf"), seed);
+            return string.Format("{0}_{1}.sdf", Path.GetFileNameWithoutExtension(Constants.DefaultDatabaseName), seed);
         }
 
         private string CreateNewFile()

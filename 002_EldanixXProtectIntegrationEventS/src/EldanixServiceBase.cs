@@ -74,7 +74,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
         {
             if (lprData.LprDataAdditionalField != null)
             {
-                return lprData.LprDataAdditionalField.FirstOrDefault(item => string.Equals(item.FieldName, "milestonecamera", StringComparison.InvariantCultureIgnoreCase));
+                return lprData.LprDataAdditionalField.FirstOrDefault(item => string.Equals(item.FieldName, Constants.CameraIdPropertyName, StringComparison.InvariantCultureIgnoreCase));
             }
             else
             {

@@ -11,6 +11,7 @@ using System.Security.Principal;
 using System.ServiceProcess;
 using System.Windows;
 using System.Management;
+using Eldanix.XProtectIntegration.Common;
 
 namespace Eldanix.XProtectIntegration.EventServerPlugin
 {
@@ -46,7 +47,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
         public static void RegisterAddress()    // netsh http add urlacl url=http://+:8989/eldanix user=Everyone
         {
             string arg = string.Format("http add urlacl url={0} user=Everyone",
-                    "http://+:8989/eldanix");
+                    Constants.EldanixBaseUriDefault);
 
             Process.Start(new ProcessStartInfo("netsh", arg)
                           {
@@ -139,20 +140,20 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
 
             try
             {
-                AddOrUpdateAppSettings(serverPath, "EldanixDatabaseConnection", "Data Source={0};Max Database Size=3500;Persist Security Info=False;");
-                AddOrUpdateAppSettings(serverPath, "DatabaseUsageLimit", "80");
-                AddOrUpdateAppSettings(serverPath, "EldanixWorkingFolder", workingFolder);
-                AddOrUpdateAppSettings(serverPath, "EldanixManagementServiceAddress", "http://+:8989/eldanix");
-                AddOrUpdateAppSettings(serverPath, "AllowRemoveOldArchives", "true");
+                AddOrUpdateAppSettings(serverPath, Constants.DatabaseConnectionSettingName, "Data Source={0};Max Database Size=3500;Persist Security Info=False;");
+                AddOrUpdateAppSettings(serverPath, Constants.DatabaseUsageLimitSettingName, "80");
+                AddOrUpdateAppSettings(serverPath, Constants.ServerPluginWorkingFolderSettingName, workingFolder);
+                AddOrUpdateAppSettings(serverPath, Constants.ManagementServiceAddressSettingName, Constants.EldanixBaseUriDefault);
+                AddOrUpdateAppSettings(serverPath, Constants.AllowRemoveOldArchivesSettingName, "true");
                 
                 if (String.Equals(savedState["email"].ToString(), "true", StringComparison.InvariantCultureIgnoreCase))
                 {
-                    AddOrUpdateAppSettings(serverPath, "EmailSenderSmtp", savedState["host"].ToString());
-                    AddOrUpdateAppSettings(serverPath, "EmailSenderPort", savedState["port"].ToString());
-                    AddOrUpdateAppSettings(serverPath, "EmailSender", savedState["from"].ToString());
-                    AddOrUpdateAppSettings(serverPath, "EmailSenderPassword", savedState["fromPassword"].ToString());
-                    AddOrUpdateAppSettings(serverPath, "EmailSenderUseSsl", savedState["useSsl"].ToString());
-                    AddOrUpdateAppSettings(serverPath, "EmailRecipient", savedState["toEmail"].ToString());
+                    AddOrUpdateAppSettings(serverPath, Constants.EmailSmtpSettingName, savedState["host"].ToString());
+                    AddOrUpdateAppSettings(serverPath, Constants.EmailPortSettingName, savedState["port"].ToString());
+                    AddOrUpdateAppSettings(serverPath, Constants.EmailSettingName, savedState["from"].ToString());
+                    AddOrUpdateAppSettings(serverPath, Constants.EmailPasswordSettingName, savedState["fromPassword"].ToString());
+                    AddOrUpdateAppSettings(serverPath, Constants.EmailSslSettingName, savedState["useSsl"].ToString());
+                    AddOrUpdateAppSettings(serverPath, Constants.EmailRecipientSettingName, savedState["toEmail"].ToString());
                 }
             }
             catch (Exception)

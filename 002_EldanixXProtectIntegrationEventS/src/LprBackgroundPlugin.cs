@@ -102,7 +102,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             logger.LogInfo("Starting Eldanix BlackList service");
             try
             {
-                string addressForService = ConfigurationManager.AppSettings["EldanixManagementServiceAddress"].Replace("+", "localhost");
+                string addressForService = ConfigurationManager.AppSettings[Constants.ManagementServiceAddressSettingName].Replace("+", "localhost");
                 BlackListService service = new BlackListService((NotificationService)notificationHost.SingletonInstance);
 
                 ServiceHost host = new ServiceHost(service, new Uri(string.Format("{0}/{1}", addressForService, "BlackList")));
@@ -153,7 +153,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             logger.LogInfo("Starting Eldanix Notification service");
             try
             {
-                string addressForService = ConfigurationManager.AppSettings["EldanixManagementServiceAddress"].Replace("+", "localhost");
+                string addressForService = ConfigurationManager.AppSettings[Constants.ManagementServiceAddressSettingName].Replace("+", "localhost");
                 NotificationService service = notificationService ?? (notificationService = new NotificationService());
 
                 ServiceHost host = new ServiceHost(service, new Uri(string.Format("{0}/{1}", addressForService, "Notifications")));
@@ -177,7 +177,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             logger.LogInfo("Starting Eldanix DataRetrieve service");
             try
             {
-                string addressForService = ConfigurationManager.AppSettings["EldanixManagementServiceAddress"].Replace("+", "localhost");
+                string addressForService = ConfigurationManager.AppSettings[Constants.ManagementServiceAddressSettingName].Replace("+", "localhost");
 
                 ServiceHost host = new ServiceHost(typeof(DataRetrieveService), new Uri(string.Format("{0}/{1}", addressForService, "Data")));
                 WebHttpBehavior webBehavior = new WebHttpBehavior();
@@ -203,7 +203,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             logger.LogInfo("Starting Eldanix Feed service");
             try
             {
-                string addressForService = ConfigurationManager.AppSettings["EldanixManagementServiceAddress"].Replace("+", "localhost");
+                string addressForService = ConfigurationManager.AppSettings[Constants.ManagementServiceAddressSettingName].Replace("+", "localhost");
                 FeedService service = new FeedService((NotificationService)notificationHost.SingletonInstance);
 
                 ServiceHost host = new ServiceHost(service, new Uri(addressForService));

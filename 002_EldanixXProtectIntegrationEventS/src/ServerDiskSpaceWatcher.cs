@@ -4,6 +4,7 @@ using System.Timers;
 using System.Configuration;
 using System.Net;
 using System.Net.Mail;
+using Eldanix.XProtectIntegration.Common;
 
 namespace Eldanix.XProtectIntegration.EventServerPlugin
 {
@@ -39,7 +40,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             lastWarning = DateTime.MinValue;
             lastManualCleaningWarning = DateTime.MinValue;
             driveName = Path.GetPathRoot(ArchiveManager.Instance.WorkingFolder);
-            var userLimitSetting = ConfigurationManager.AppSettings["DatabaseUsageLimit"];
+            var userLimitSetting = ConfigurationManager.AppSettings[Constants.DatabaseUsageLimitSettingName];
             if (!int.TryParse(userLimitSetting, out int databaseUsageLimit))
                 databaseUsageLimit = 80;
             var mb = ArchiveManager.Instance.GetConfiguredMaxDatabaseSize();
@@ -47,12 +48,12 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
 
             try
             {
-                fromEmail = ConfigurationManager.AppSettings["EmailSender"];
-                toEmail = ConfigurationManager.AppSettings["EmailRecipient"];
-                smtpHost = ConfigurationManager.AppSettings["EmailSenderSmtp"];
-                smtpPort = int.Parse(ConfigurationManager.AppSettings["EmailSenderPort"]);
-                emailPassword = ConfigurationManager.AppSettings["EmailSenderPassword"];
-                enableSsl = bool.Parse(ConfigurationManager.AppSettings["EmailSenderUseSsl"]);
+                fromEmail = ConfigurationManager.AppSettings[Constants.EmailSettingName];
+                toEmail = ConfigurationManager.AppSettings[Constants.EmailRecipientSettingName];
+                smtpHost = ConfigurationManager.AppSettings[Constants.EmailSmtpSettingName];
+                smtpPort = int.Parse(ConfigurationManager.AppSettings[Constants.EmailPortSettingName]);
+                emailPassword = ConfigurationManager.AppSettings[Constants.EmailPasswordSettingName];
+                enableSsl = bool.Parse(ConfigurationManager.AppSettings[Constants.EmailSslSettingName]);
                 sendEmail = true;
             }
             catch (Exception e)
@@ -63,13 +64,11 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
 
             try
             {
-                var removingSetting = "AllowRemoveOldArchives";
-                allowRemoving = bool.Parse(ConfigurationManager.AppSettings[removingSetting]);
+                allowRemoving = bool.Parse(ConfigurationManager.AppSettings[Constants.AllowRemoveOldArchivesSettingName]);
             }
             catch (Exception ex)
             {
-                var msg = "Can't read {0} settings. Default value='true' would be used";
-                msg = string.Format(msg, "AllowRemoveOldArchives");
+                var msg = string.Format("Can't read {0} settings. Default value='true' would be used", Constants.AllowRemoveOldArchivesSettingName);
                 Logger.LogError(msg, ex);
                 allowRemoving = true;
             }

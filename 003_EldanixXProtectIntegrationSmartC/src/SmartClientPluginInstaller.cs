@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Configuration;
 using System.Configuration.Install;
 using System.Diagnostics;
+using Eldanix.XProtectIntegration.Common;
 
 namespace Eldanix.XProtectIntegration.SmartClientPlugin
 {
@@ -29,7 +30,7 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin
 
         public static void RegisterAddress()
         {
-            var arguments = string.Format("http add urlacl url={0} user=Everyone", "http://+:10453/eldanix");
+            var arguments = string.Format("http add urlacl url={0} user=Everyone", Constants.FeedLocalAddressDefault);
             Process.Start(new ProcessStartInfo("netsh", arguments) { Verb = "runas", CreateNoWindow = true, WindowStyle = ProcessWindowStyle.Hidden, UseShellExecute = true }).WaitForExit();
         }
 
@@ -69,10 +70,10 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin
 
             try
             {
-                AddOrUpdateAppSettings(smcPath, "EldanixFeedLocalAddress", "http://+:10453/eldanix");
-                AddOrUpdateAppSettings(smcPath, "EldanixManagementServiceAddress", "http://+:8989/eldanix");
-                AddOrUpdateAppSettings(smcPath, "MasterDataUri", "http://downloads.example/milestone/masterdata.xlsx");
-                AddOrUpdateAppSettings(smcPath, "WarningWhenSpaceLessThanMb", 5120.ToString());
+                AddOrUpdateAppSettings(smcPath, Constants.FeedLocalAddressSettingName, Constants.FeedLocalAddressDefault);
+                AddOrUpdateAppSettings(smcPath, Constants.ManagementServiceAddressSettingName, Constants.EldanixBaseUriDefault);
+                AddOrUpdateAppSettings(smcPath, Constants.MasterDataUriSettingName, "http://downloads.example/milestone/masterdata.xlsx");
+                AddOrUpdateAppSettings(smcPath, Constants.WarningWhenSpaceLessThanSettingName, 5120.ToString());
             }
             catch
             {

@@ -54,7 +54,7 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.Integration
                                               WorkSpaceStates = new List<WorkSpaceState> { WorkSpaceState.Setup }
                                           });
 
-            var masterDataFileUri = ConfigurationManager.AppSettings["MasterDataUri"];
+            var masterDataFileUri = ConfigurationManager.AppSettings[Constants.MasterDataUriSettingName];
             masterDataManagerViewModel.Init(masterDataFileUri);
         }
     }

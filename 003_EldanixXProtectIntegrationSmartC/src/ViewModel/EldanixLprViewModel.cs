@@ -46,7 +46,7 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
         public EldanixLprViewModel(ObjectsFactory objectsFactory)
         {
             this.objectsFactory = objectsFactory;
-            var warningLimitString = ConfigurationManager.AppSettings["WarningWhenSpaceLessThanMb"];
+            var warningLimitString = ConfigurationManager.AppSettings[Constants.WarningWhenSpaceLessThanSettingName];
             int warningLimit;
             if (int.TryParse(warningLimitString, out warningLimit))
                 warningWhenLimitRaised = warningLimit;
