@@ -59,7 +59,7 @@ namespace Eldanix.XProtectIntegration.Common
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="1", Storage="_BlackList", ThisKey="Id", OtherKey="LevelId", DeleteRule="NO ACTION")]
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="Level_BlackList", Storage="_BlackList", ThisKey="Id", OtherKey="LevelId", DeleteRule="NO ACTION")]
 		public EntitySet<BlackList> BlackList
 		{
 			get
@@ -433,7 +433,7 @@ namespace Eldanix.XProtectIntegration.Common
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="ref2", Storage="_LprDataAdditionalField", ThisKey="Id", OtherKey="LprDataId", DeleteRule="NO ACTION")]
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="LprData_LprDataAdditionalField", Storage="_LprDataAdditionalField", ThisKey="Id", OtherKey="LprDataId", DeleteRule="NO ACTION")]
 		public EntitySet<LprDataAdditionalField> LprDataAdditionalField
 		{
 			get
@@ -570,7 +570,7 @@ namespace Eldanix.XProtectIntegration.Common
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="ref2", Storage="_LprData", ThisKey="LprDataId", OtherKey="Id", IsForeignKey=true)]
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="LprData_LprDataAdditionalField", Storage="_LprData", ThisKey="LprDataId", OtherKey="Id", IsForeignKey=true)]
 		public LprData LprData
 		{
 			get
@@ -699,7 +699,7 @@ namespace Eldanix.XProtectIntegration.Common
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="11", Storage="_VehicleMake", ThisKey="VehicleMakeId", OtherKey="Id", IsForeignKey=true)]
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="VehicleMake_Model", Storage="_VehicleMake", ThisKey="VehicleMakeId", OtherKey="Id", IsForeignKey=true)]
 		public VehicleMake VehicleMake
 		{
 			get
@@ -733,7 +733,7 @@ namespace Eldanix.XProtectIntegration.Common
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="2", Storage="_BlackList", ThisKey="Id", OtherKey="ModelId", DeleteRule="NO ACTION")]
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="Model_BlackList", Storage="_BlackList", ThisKey="Id", OtherKey="ModelId", DeleteRule="NO ACTION")]
 		public EntitySet<BlackList> BlackList
 		{
 			get
@@ -828,7 +828,7 @@ namespace Eldanix.XProtectIntegration.Common
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="4", Storage="_BlackList", ThisKey="Id", OtherKey="SiteId", DeleteRule="NO ACTION")]
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="Site_BlackList", Storage="_BlackList", ThisKey="Id", OtherKey="SiteId", DeleteRule="NO ACTION")]
 		public EntitySet<BlackList> BlackList
 		{
 			get
@@ -923,7 +923,7 @@ namespace Eldanix.XProtectIntegration.Common
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="3", Storage="_BlackList", ThisKey="Id", OtherKey="PlateStatusId", DeleteRule="NO ACTION")]
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="PlateStatus_BlackList", Storage="_BlackList", ThisKey="Id", OtherKey="PlateStatusId", DeleteRule="NO ACTION")]
 		public EntitySet<BlackList> BlackList
 		{
 			get
@@ -1018,7 +1018,7 @@ namespace Eldanix.XProtectIntegration.Common
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="5", Storage="_BlackList", ThisKey="Id", OtherKey="VehicleColorId", DeleteRule="NO ACTION")]
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="VehicleColor_BlackList", Storage="_BlackList", ThisKey="Id", OtherKey="VehicleColorId", DeleteRule="NO ACTION")]
 		public EntitySet<BlackList> BlackList
 		{
 			get
@@ -1115,7 +1115,7 @@ namespace Eldanix.XProtectIntegration.Common
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="6", Storage="_BlackList", ThisKey="Id", OtherKey="VehicleMakeId", DeleteRule="NO ACTION")]
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="VehicleMake_BlackList", Storage="_BlackList", ThisKey="Id", OtherKey="VehicleMakeId", DeleteRule="NO ACTION")]
 		public EntitySet<BlackList> BlackList
 		{
 			get
@@ -1128,7 +1128,7 @@ namespace Eldanix.XProtectIntegration.Common
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="11", Storage="_Model", ThisKey="Id", OtherKey="VehicleMakeId", DeleteRule="NO ACTION")]
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="VehicleMake_Model", Storage="_Model", ThisKey="Id", OtherKey="VehicleMakeId", DeleteRule="NO ACTION")]
 		public EntitySet<Model> Model
 		{
 			get

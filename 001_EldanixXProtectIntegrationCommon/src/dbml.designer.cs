@@ -436,7 +436,7 @@ namespace Eldanix.XProtectIntegration.Common
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="1", Storage="_Level", ThisKey="LevelId", OtherKey="Id", IsForeignKey=true)]
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="Level_BlackList", Storage="_Level", ThisKey="LevelId", OtherKey="Id", IsForeignKey=true)]
 		public Level Level
 		{
 			get
@@ -470,7 +470,7 @@ namespace Eldanix.XProtectIntegration.Common
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="2", Storage="_Model", ThisKey="ModelId", OtherKey="Id", IsForeignKey=true)]
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="Model_BlackList", Storage="_Model", ThisKey="ModelId", OtherKey="Id", IsForeignKey=true)]
 		public Model Model
 		{
 			get
@@ -504,7 +504,7 @@ namespace Eldanix.XProtectIntegration.Common
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="3", Storage="_PlateStatus", ThisKey="PlateStatusId", OtherKey="Id", IsForeignKey=true)]
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="PlateStatus_BlackList", Storage="_PlateStatus", ThisKey="PlateStatusId", OtherKey="Id", IsForeignKey=true)]
 		public PlateStatus PlateStatus
 		{
 			get
@@ -538,7 +538,7 @@ namespace Eldanix.XProtectIntegration.Common
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="4", Storage="_Site", ThisKey="SiteId", OtherKey="Id", IsForeignKey=true)]
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="Site_BlackList", Storage="_Site", ThisKey="SiteId", OtherKey="Id", IsForeignKey=true)]
 		public Site Site
 		{
 			get
@@ -572,7 +572,7 @@ namespace Eldanix.XProtectIntegration.Common
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="5", Storage="_VehicleColor", ThisKey="VehicleColorId", OtherKey="Id", IsForeignKey=true)]
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="VehicleColor_BlackList", Storage="_VehicleColor", ThisKey="VehicleColorId", OtherKey="Id", IsForeignKey=true)]
 		public VehicleColor VehicleColor
 		{
 			get
@@ -606,7 +606,7 @@ namespace Eldanix.XProtectIntegration.Common
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="6", Storage="_VehicleMake", ThisKey="VehicleMakeId", OtherKey="Id", IsForeignKey=true)]
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="VehicleMake_BlackList", Storage="_VehicleMake", ThisKey="VehicleMakeId", OtherKey="Id", IsForeignKey=true)]
 		public VehicleMake VehicleMake
 		{
 			get
