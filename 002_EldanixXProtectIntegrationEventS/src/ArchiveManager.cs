@@ -323,9 +323,9 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
         {
             var defaultSize = 3500;
             var values = ConnectionStringTemplate.Split(';');
-            var item = values.FirstOrDefault(item1 =>
+            var item = values.FirstOrDefault(part =>
                 {
-                    var value = item1.ToLower();
+                    var value = part.ToLower();
                     return value.Contains("max") && value.Contains("database") && value.Contains("size");
                 });
             if (item == null)

@@ -160,31 +160,31 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             dataSqlBuilder.Append("select Data.* from LprData as Data");
             countSqlBuilder.Append("select COUNT(*) from LprData as Data");
             
-            var sqlBuilder = "where";
+            var keyword = "where";
             if (!string.IsNullOrWhiteSpace(cameraId))
             {
                 additionalCondition.Append(" inner join LprDataAdditionalField as Field on Field.LprDataId=Data.Id and Field.FieldName='milestonecamera'");
                 additionalCondition.Append(string.Format(" where Field.FieldValue='{0}'", cameraId.Replace("'", "''")));
-                sqlBuilder = "and";
+                keyword = "and";
             }
 
             if (!string.IsNullOrWhiteSpace(searchLine) && searchLine != "%")
             {
-                additionalCondition.Append(string.Format(" {0} Data.LpId like '{1}'", sqlBuilder,
+                additionalCondition.Append(string.Format(" {0} Data.LpId like '{1}'", keyword,
                     searchLine.Replace("'", "''")));
-                sqlBuilder = "and";
+                keyword = "and";
             }
 
             if (startDateUtc - SqlDateTime.MinValue.Value > TimeSpan.FromDays(365))
             {
-                additionalCondition.Append(string.Format(" {0} Data.TimeUtc >= {{ts '{1}'}}", sqlBuilder, startDateUtc.ToString("yyyy-MM-dd HH:mm:ss",CultureInfo.InvariantCulture)));
-                sqlBuilder = "and";
+                additionalCondition.Append(string.Format(" {0} Data.TimeUtc >= {{ts '{1}'}}", keyword, startDateUtc.ToString("yyyy-MM-dd HH:mm:ss",CultureInfo.InvariantCulture)));
+                keyword = "and";
             }
 
             if (SqlDateTime.MaxValue.Value - endDateUtc > TimeSpan.FromDays(365))
             {
-                additionalCondition.Append(string.Format(" {0} Data.TimeUtc <= {{ts '{1}'}}", sqlBuilder, endDateUtc.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)));                
-                sqlBuilder = "and";
+                additionalCondition.Append(string.Format(" {0} Data.TimeUtc <= {{ts '{1}'}}", keyword, endDateUtc.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)));                
+                keyword = "and";
             }
 
             countSqlBuilder.Append(additionalCondition);

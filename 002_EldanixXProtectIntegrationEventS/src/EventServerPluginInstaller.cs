@@ -256,13 +256,13 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
         {
             try
             {
-                var sf = new SecurityIdentifier(WellKnownSidType.NetworkServiceSid, null);
+                var networkService = new SecurityIdentifier(WellKnownSidType.NetworkServiceSid, null);
 
-                var foInfo = new DirectoryInfo(folderPath);
-                DirectorySecurity dSecurity = foInfo.GetAccessControl();
+                var folderInfo = new DirectoryInfo(folderPath);
+                DirectorySecurity folderSecurity = folderInfo.GetAccessControl();
 
-                dSecurity.AddAccessRule(new FileSystemAccessRule(sf, FileSystemRights.FullControl, InheritanceFlags.ObjectInherit|InheritanceFlags.ContainerInherit, PropagationFlags.None, AccessControlType.Allow));
-                foInfo.SetAccessControl(dSecurity);
+                folderSecurity.AddAccessRule(new FileSystemAccessRule(networkService, FileSystemRights.FullControl, InheritanceFlags.ObjectInherit|InheritanceFlags.ContainerInherit, PropagationFlags.None, AccessControlType.Allow));
+                folderInfo.SetAccessControl(folderSecurity);
             }
             catch (Exception)
             {

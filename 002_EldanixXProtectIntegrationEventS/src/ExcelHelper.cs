@@ -23,14 +23,14 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
                 package.Load(fileStream);
 
                 IdName[] sites = GetIdNames(GetWorksheet(package.Workbook, SitesPage));
-                IdName[] lebels = GetIdNames(GetWorksheet(package.Workbook, LevelsPage));
+                IdName[] levels = GetIdNames(GetWorksheet(package.Workbook, LevelsPage));
                 IdName[] plateStatuses = GetIdNames(GetWorksheet(package.Workbook, PlateStatusesPage));
                 IdName[] vehicleColors = GetIdNames(GetWorksheet(package.Workbook, VehicleColorsPage));
                 IdNameWithChilds[] vehicleMakes = GetVehicleMakes(GetWorksheet(package.Workbook, VehicleMakesPage));
 
                 return new BlackListMasterData
                 {
-                    Levels = lebels,
+                    Levels = levels,
                     PlateStatuses = plateStatuses,
                     Sites = sites,
                     VehicleColors = vehicleColors,
@@ -179,12 +179,12 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
                     };
                     if (worksheet.Cells[row, 1].Value != null || worksheet.Cells[row, 2].Value != null)
                     {
-                        int vmId = GetAndCheckId(worksheet.Cells[row, 1], result.Cast<IdName>().ToList());
-                        string vmValue = GetAndCheckValue(worksheet.Cells[row, 2]);
+                        int vehicleMakeId = GetAndCheckId(worksheet.Cells[row, 1], result.Cast<IdName>().ToList());
+                        string vehicleMakeValue = GetAndCheckValue(worksheet.Cells[row, 2]);
                         result.Add(new IdNameWithChilds()
                         {
-                            Id = vmId,
-                            Name = vmValue,
+                            Id = vehicleMakeId,
+                            Name = vehicleMakeValue,
                             Childs = new List<IdName>(new IdName[] { model }).ToArray()
                         });
                     }

@@ -17,7 +17,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
 
         ServiceHost feedHost;
         ServiceHost dataHost;
-        ServiceHost blackHost;
+        ServiceHost blackListHost;
         ServiceHost notificationHost;
         NotificationService notificationService;
 
@@ -61,7 +61,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             notificationHost = StartNotificationService();
             feedHost = StartFeedService();
             dataHost = StartDataRetrieveService();
-            blackHost = StartBlackListService();
+            blackListHost = StartBlackListService();
 
             ServerDiskSpaceWatcher.Instance.Start();
 
@@ -87,9 +87,9 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
                         {
                             dataHost = StartDataRetrieveService();
                         }
-                        if (blackHost == null)
+                        if (blackListHost == null)
                         {
-                            blackHost = StartBlackListService();
+                            blackListHost = StartBlackListService();
                         }
                     }
                     Task.Delay(TimeSpan.FromMinutes(1), cancellationTokenSource.Token).Wait();
@@ -131,9 +131,9 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             {
                 feedHost = null;
             }
-            if (host == blackHost)
+            if (host == blackListHost)
             {
-                blackHost = null;
+                blackListHost = null;
             }
             if (host == dataHost)
             {
@@ -231,8 +231,8 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             feedHost = null;
             StopService(dataHost);
             dataHost = null;
-            StopService(blackHost);
-            blackHost = null;
+            StopService(blackListHost);
+            blackListHost = null;
             StopService(notificationHost);
             notificationHost = null;
         }

@@ -19,12 +19,12 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             StreamContent httpContent = new StreamContent(data);
             httpContent.Headers.ContentType = MediaTypeHeaderValue.Parse(contentType);
             MultipartMemoryStreamProvider multipartMemoryStreamProvider = httpContent.ReadAsMultipartAsync().Result;
-            foreach (var a in multipartMemoryStreamProvider.Contents)
+            foreach (var content in multipartMemoryStreamProvider.Contents)
             {
-                string dispositionName = a.Headers.ContentDisposition.Name;
+                string dispositionName = content.Headers.ContentDisposition.Name;
                 if (!string.IsNullOrWhiteSpace(dispositionName))
                 {
-                    using (Stream stream = a.ReadAsStreamAsync().Result)
+                    using (Stream stream = content.ReadAsStreamAsync().Result)
                     {
                         dispositionName = dispositionName.Replace("\"", "");
                         Process(dispositionName, stream, lprData);
@@ -89,23 +89,22 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
 
         private static DateTime ReadAsDateTime(Stream stream)
         {
-            string s = ReadAsString(stream);
-            string dd = s.Substring(s.IndexOf(":") + 1);
-            string frm;
-            switch (dd.Length)
+            string text = ReadAsString(stream);
+            string fraction = text.Substring(text.IndexOf(":") + 1);
+            string format;
+            switch (fraction.Length)
             {
                 case 1:
-                    frm = "yyyy.MM.dd HH.mm.ss:f";
+                    format = "yyyy.MM.dd HH.mm.ss:f";
                     break;
                 case 2:
-                    frm = "yyyy.MM.dd HH.mm.ss:ff";
+                    format = "yyyy.MM.dd HH.mm.ss:ff";
                     break;
                 default:
-                    frm = "yyyy.MM.dd HH.mm.ss:fff";
+                    format = "yyyy.MM.dd HH.mm.ss:fff";
                     break;
             }
-            DateTime retval = DateTime.ParseExact(s, frm, System.Globalization.CultureInfo.InvariantCulture);
-            return retval;
+            return DateTime.ParseExact(text, format, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private static string ReadAsString(Stream stream)

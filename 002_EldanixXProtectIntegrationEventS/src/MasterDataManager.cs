@@ -41,17 +41,17 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
         {
             var dataContext = getDatabaseContext();
             var masterData = ExcelHelper.MasterDataFromStream(masterDataStream);
-            using (var dataContext2 = EldanixServiceBase.CreateAndInitDataContext(dataContext.Connection.ConnectionString))
+            using (var importContext = EldanixServiceBase.CreateAndInitDataContext(dataContext.Connection.ConnectionString))
             {
-                using (var ts = new TransactionScope())
+                using (var transaction = new TransactionScope())
                 {
-                    dataContext2.Connection.Open();
-                    SetupSites(dataContext2, masterData);
-                    SetupLevels(dataContext2, masterData);
-                    SetupPlateStatuses(dataContext2, masterData);
-                    SetupVehicleColors(dataContext2, masterData);
-                    SetupVehicleMakes(dataContext2, masterData);
-                    ts.Complete();
+                    importContext.Connection.Open();
+                    SetupSites(importContext, masterData);
+                    SetupLevels(importContext, masterData);
+                    SetupPlateStatuses(importContext, masterData);
+                    SetupVehicleColors(importContext, masterData);
+                    SetupVehicleMakes(importContext, masterData);
+                    transaction.Complete();
                 }
             }
         }
@@ -60,10 +60,10 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
         {
             dataContext.SubmitChanges();
             dataContext.ExecuteCommand("SET IDENTITY_INSERT Model ON");
-            toInsert.ForEach(site =>
+            toInsert.ForEach(model =>
             {
                 dataContext.ExecuteCommand("insert into Model([Id],[Name],[VehicleMakeId]) values ({0},{1},{2})",
-                     site.Id, site.Name, vehicleMakeId);
+                     model.Id, model.Name, vehicleMakeId);
             });
             dataContext.ExecuteCommand("SET IDENTITY_INSERT Model OFF");
             dataContext.SubmitChanges();
@@ -73,9 +73,9 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
         {
             dataContext.SubmitChanges();
             dataContext.ExecuteCommand($"SET IDENTITY_INSERT {tableName} ON");
-            toInsert.ForEach(site =>
+            toInsert.ForEach(idName =>
             {
-                dataContext.ExecuteCommand($"insert into {tableName}([Id],[Name]) values ({{0}},{{1}})", site.Id, site.Name);
+                dataContext.ExecuteCommand($"insert into {tableName}([Id],[Name]) values ({{0}},{{1}})", idName.Id, idName.Name);
             });
             dataContext.ExecuteCommand($"SET IDENTITY_INSERT {tableName} OFF");
             dataContext.SubmitChanges();

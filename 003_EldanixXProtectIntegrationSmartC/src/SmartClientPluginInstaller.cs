@@ -36,17 +36,17 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin
 
         private string GetSmartClientPath()
         {
-            RegistryKey rk;
+            RegistryKey baseKey;
             if (Environment.Is64BitOperatingSystem)
             {
-                rk = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
+                baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
             }
             else
             {
-                rk = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
+                baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
             }
 
-            var installationKey = rk.OpenSubKey(@"SOFTWARE\VideoOS\SmartClient\Installation");
+            var installationKey = baseKey.OpenSubKey(@"SOFTWARE\VideoOS\SmartClient\Installation");
             var installDir = installationKey.GetValue("InstallPath").ToString();
             if (installDir == null)
             {

@@ -14,16 +14,16 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.Converters
         /// </returns>
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            object out1 = values[0];
-            object out2 = values[1];
+            object originalSource = values[0];
+            object previewSource = values[1];
             var useOriginalSource = (bool)values[2];
 
             if (!useOriginalSource)
             {
-                return out2;
+                return previewSource;
             }
 
-            return out1;
+            return originalSource;
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)

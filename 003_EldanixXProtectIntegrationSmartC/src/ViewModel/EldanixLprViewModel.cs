@@ -441,13 +441,13 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
                     camId = string.Empty;
                 }
 
-                var lprDataFeedInfo = channel.SearchLprs(SearchText, start.ToUniversalTime(), end.ToUniversalTime(), camId, Offset, SearchLenght);
+                var lprDataFeedInfos = channel.SearchLprs(SearchText, start.ToUniversalTime(), end.ToUniversalTime(), camId, Offset, SearchLenght);
 
-                var lprCollection = lprDataFeedInfo.ToList();
+                var lprCollection = lprDataFeedInfos.ToList();
                 lprCollection.ForEach(item => ImageLazyLoader.AttachImageLazyLoading(item, channel));
 
-                Lenght = Offset + lprDataFeedInfo.Length;
-                SearchResultFeeds = new ObservableCollection<LprDataFeedInfo>(lprDataFeedInfo);
+                Lenght = Offset + lprDataFeedInfos.Length;
+                SearchResultFeeds = new ObservableCollection<LprDataFeedInfo>(lprDataFeedInfos);
             }
             catch (ProtocolException e)
             {

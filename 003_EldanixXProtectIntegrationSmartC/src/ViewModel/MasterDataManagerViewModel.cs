@@ -77,13 +77,13 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
                 IsBusy = true;
                 try
                 {
-                    using (var c = new WebClient())
+                    using (var webClient = new WebClient())
                     {
-                        using (var s = c.OpenRead(masterDataUri))
-                        using (var ms = ReadStream(s))
+                        using (var downloadStream = webClient.OpenRead(masterDataUri))
+                        using (var memoryStream = ReadStream(downloadStream))
                         {
-                            ms.Seek(0, SeekOrigin.Begin);
-                            Import(ms);
+                            memoryStream.Seek(0, SeekOrigin.Begin);
+                            Import(memoryStream);
                         }
                     }
                 }
@@ -130,17 +130,17 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
 
         private static MemoryStream ReadStream(Stream incomingStream)
         {
-            var returnStream = new MemoryStream();
-            var buf = new byte[65536];
-            var l = incomingStream.Read(buf, 0, 65536);
-            while (l > 0)
+            var outgoingStream = new MemoryStream();
+            var buffer = new byte[65536];
+            var count = incomingStream.Read(buffer, 0, 65536);
+            while (count > 0)
             {
-                returnStream.Write(buf, 0, l);
-                l = incomingStream.Read(buf, 0, 65536);
+                outgoingStream.Write(buffer, 0, count);
+                count = incomingStream.Read(buffer, 0, 65536);
             }
 
-            returnStream.Seek(0, SeekOrigin.Begin);
-            return returnStream;
+            outgoingStream.Seek(0, SeekOrigin.Begin);
+            return outgoingStream;
         }
 
         private void Export(string path)
@@ -152,12 +152,12 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
                 if (File.Exists(path)) File.Delete(path);
                 channel = clientChannelsFactory.CreateBlackListServiceChannel();
 
-                using (var s = ReadStream(channel.ExportMasterData()))
+                using (var exported = ReadStream(channel.ExportMasterData()))
                 {
                     using (var file = File.Create(path))
                     {
-                        s.Seek(0, SeekOrigin.Begin);
-                        s.CopyTo(file);
+                        exported.Seek(0, SeekOrigin.Begin);
+                        exported.CopyTo(file);
                     }
                 }
 
