@@ -91,19 +91,17 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
         {
             var startShortUtc = startUtc.ToUtcBeginningOfDay();
             var endShortUtc = endUtc.ToUtcEndOfDay();
-            var result = archives
+            return archives
                 .ToList()
                 .Where(item => item.IsArchived == true)
                                 .Where(item =>
                                     {
                                         var start = item.LprStartDateUtc;
                                         var end = item.LprEndDateUtc;
-                                        var inRange = start <= endShortUtc && end >= startShortUtc;
-                                        return inRange;
+                                        return start <= endShortUtc && end >= startShortUtc;
                     })
                     .OrderByDescending(item => item.LprStartDateUtc)
                     .ToArray();
-            return result;
         }
 
         public ArchiveInfo GetByName(string databaseName)
@@ -178,7 +176,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
                 }
             }
 
-            System.Threading.Tasks.Task.Run(() =>
+            Task.Run(() =>
                 {
                     while (!cancellationTokenSource.IsCancellationRequested)
                     {
@@ -200,9 +198,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
                             logger.LogError("Archiving failed", exception);
                         }
 
-                        var minutes = 5;
-
-                        Task.Delay(TimeSpan.FromMinutes(minutes), cancellationTokenSource.Token).Wait();
+                        Task.Delay(TimeSpan.FromMinutes(5), cancellationTokenSource.Token).Wait();
                     }
                 });
         }
@@ -347,9 +343,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
 
         private string GetNextDatabaseName()
         {
-            var seed = Guid.NewGuid().ToString();
-            var result = ConcatNewName(seed);
-            return result;
+            return ConcatNewName(Guid.NewGuid().ToString());
         }
 
         private void Insert<T>(SqlCeCommand command, string tableName, List<T> values, Func<T, string> getCommandText)
@@ -376,10 +370,10 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             {
                 return 1;
             }
-            Insert<BlackList>(command, tableName, blackLists, item =>
+            Insert(command, tableName, blackLists, item =>
                 {
-                    command.Parameters.AddWithValue("@lpr", (object)item.Lpr ?? string.Empty);
-                    command.Parameters.AddWithValue("@features", (object)item.Features ?? string.Empty);
+                    command.Parameters.AddWithValue("@lpr", item.Lpr ?? string.Empty);
+                    command.Parameters.AddWithValue("@features", item.Features ?? string.Empty);
                     return string.Format(
                         "INSERT INTO BlackList ([Id],[Lpr],[SiteId],[LevelId],[PlateStatusId],[VehicleMakeId],[ModelId],[VehicleColorId],[Features],[CrimeTime],[GenerateAlarm]) \r\n"+
                             "VALUES ({0},@lpr,{1},{2},{3},{4},{5},{6},@features,{{ts '{7}'}},{8});",
@@ -403,7 +397,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             }
             Insert(command, tableName, values.ToList(), item =>
                 {
-                    command.Parameters.AddWithValue("@name", (object)item.Name ?? string.Empty);
+                    command.Parameters.AddWithValue("@name", item.Name ?? string.Empty);
                     return string.Format("INSERT INTO {0} ([Id],[Name]) VALUES ({1},@name);", tableName, item.Id);
                 });
             return values.Max(item => item.Id);
@@ -420,7 +414,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
                     item.Childs.ToList().ForEach(child =>
                     {
                         command.Parameters.Clear();
-                        command.Parameters.AddWithValue("@name", (object)child.Name ?? string.Empty);
+                        command.Parameters.AddWithValue("@name", child.Name ?? string.Empty);
                         command.CommandText = string.Format(
                             "INSERT INTO [Model] ([Id],[Name],[VehicleMakeId]) VALUES ({0},@name,{1});", 
                             child.Id, 

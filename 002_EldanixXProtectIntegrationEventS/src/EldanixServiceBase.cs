@@ -18,9 +18,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
 
         public static LprDataFeedInfo CreateFeedFromData(LprData lprData, string databaseName, LprDatabaseContext mainContext)
         {
-			string cameraId = null;
-			string cameraName = null;
-            TryExtractCameraProperties(lprData, out cameraId, out cameraName);
+            TryExtractCameraProperties(lprData, out var cameraId, out var cameraName);
 
             var blackListLpr = GetBlackListLpr(lprData, mainContext);
             var lprDataFeedInfo = LprDataFeedInfo.CreateFromData(lprData, cameraId, cameraName, blackListLpr);
@@ -31,11 +29,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
 
         internal static LprDatabaseContext CreateAndInitDataContext(string connectionString)
         {
-            var connection = new SqlCeConnection(connectionString);
-
-            var result = new LprDatabaseContext(connection);
-
-            return result;
+            return new LprDatabaseContext(new SqlCeConnection(connectionString));
         }
 
         internal static void DisposeDataContext(LprDatabaseContext context)

@@ -185,7 +185,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
                         {
                             Id = vehicleMakeId,
                             Name = vehicleMakeValue,
-                            Childs = new List<IdName>(new IdName[] { model }).ToArray()
+                            Childs = new[] { model }
                         });
                     }
                     else
@@ -196,11 +196,11 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
                         }
                         if (result.LastOrDefault().Childs != null)
                         {
-                            result.Last().Childs = new List<IdName>(result.Last().Childs.Union(new IdName[] { model })).ToArray();
+                            result.Last().Childs = result.Last().Childs.Union(new[] { model }).ToArray();
                         }
                         else
                         {
-                            result.Last().Childs = new List<IdName>(new IdName[] { model }).ToArray();
+                            result.Last().Childs = new[] { model };
                         }
                     }
                 });

@@ -24,7 +24,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
         CancellationTokenSource cancellationTokenSource;
         object lockObject;
 
-        public override System.Guid Id
+        public override Guid Id
         {
             get { return Constants.LprBackgroundPluginId; }
         }

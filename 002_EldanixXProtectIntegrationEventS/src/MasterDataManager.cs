@@ -18,23 +18,21 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
 
         public Stream Export()
         {
-            var masterData = Get();
-            return ExcelHelper.MasterDataToStream(masterData);
+            return ExcelHelper.MasterDataToStream(Get());
         }
 
         public BlackListMasterData Get()
         {
             var dataContext = getDatabaseContext();
 
-            var masterData = new BlackListMasterData()
+            return new BlackListMasterData()
             {
-                Levels = dataContext.Level.ToList().ConvertAll<IdName>(item => (IdName)item).ToArray(),
-                PlateStatuses = dataContext.PlateStatus.ToList().ConvertAll<IdName>(item => (IdName)item).ToArray(),
-                Sites = dataContext.Site.ToList().ConvertAll<IdName>(item => (IdName)item).ToArray(),
-                VehicleColors = dataContext.VehicleColor.ToList().ConvertAll<IdName>(item => (IdName)item).ToArray(),
-                VehicleMakes = dataContext.VehicleMake.ToList().ConvertAll<IdNameWithChilds>(item => (IdNameWithChilds)item).ToArray()
+                Levels = dataContext.Level.ToList().ConvertAll(item => (IdName)item).ToArray(),
+                PlateStatuses = dataContext.PlateStatus.ToList().ConvertAll(item => (IdName)item).ToArray(),
+                Sites = dataContext.Site.ToList().ConvertAll(item => (IdName)item).ToArray(),
+                VehicleColors = dataContext.VehicleColor.ToList().ConvertAll(item => (IdName)item).ToArray(),
+                VehicleMakes = dataContext.VehicleMake.ToList().ConvertAll(item => (IdNameWithChilds)item).ToArray()
             };
-            return masterData;
         }
 
         public void Import(Stream masterDataStream)
@@ -87,7 +85,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             var toRemove = dataContext.Level.Where(item => !idNameIds.Contains(item.Id)).ToList();
             toRemove.ForEach(item => { dataContext.Level.DeleteOnSubmit(item); });
 
-            var toInsert = masterData.Levels.Where(item => { return dataContext.Level.All(t => t.Id != item.Id); }).ToList();
+            var toInsert = masterData.Levels.Where(item => dataContext.Level.All(t => t.Id != item.Id)).ToList();
             if (toInsert.Any())
             {
                 InsertValues(dataContext, "Level", toInsert);
@@ -111,7 +109,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             toRemove.AddRange(dataContext.Model.Where(item => item.VehicleMakeId != vehicleMake.Id).Where(item => idNameIds.Contains(item.Id)));
             toRemove.ForEach(item => { dataContext.Model.DeleteOnSubmit(item); });
 
-            var toInsert = vehicleMake.Childs.Where(item => { return dataContext.Model.All(t => t.Id != item.Id || t.VehicleMakeId != vehicleMake.Id); }).ToList();
+            var toInsert = vehicleMake.Childs.Where(item => dataContext.Model.All(t => t.Id != item.Id || t.VehicleMakeId != vehicleMake.Id)).ToList();
             if (toInsert.Any())
             {
                 InsertModels(dataContext, toInsert, vehicleMake.Id);
@@ -133,7 +131,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             var toRemove = dataContext.PlateStatus.Where(item => !idNameIds.Contains(item.Id)).ToList();
             toRemove.ForEach(item => { dataContext.PlateStatus.DeleteOnSubmit(item); });
 
-            var toInsert = masterData.PlateStatuses.Where(item => { return dataContext.PlateStatus.All(t => t.Id != item.Id); }).ToList();
+            var toInsert = masterData.PlateStatuses.Where(item => dataContext.PlateStatus.All(t => t.Id != item.Id)).ToList();
             if (toInsert.Any())
             {
                 InsertValues(dataContext, "PlateStatus", toInsert);
@@ -156,7 +154,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             var toRemove = dataContext.Site.Where(item => !idNameIds.Contains(item.Id)).ToList();
             toRemove.ForEach(item => { dataContext.Site.DeleteOnSubmit(item); });
 
-            var toInsert = masterData.Sites.Where(item => { return dataContext.Site.All(t => t.Id != item.Id); }).ToList();
+            var toInsert = masterData.Sites.Where(item => dataContext.Site.All(t => t.Id != item.Id)).ToList();
             if (toInsert.Any())
             {
                 InsertValues(dataContext, "Site", toInsert);
@@ -179,7 +177,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
             var toRemove = dataContext.VehicleColor.Where(item => !idNameIds.Contains(item.Id)).ToList();
             toRemove.ForEach(item => { dataContext.VehicleColor.DeleteOnSubmit(item); });
 
-            var toInsert = masterData.VehicleColors.Where(item => { return dataContext.VehicleColor.All(t => t.Id != item.Id); }).ToList();
+            var toInsert = masterData.VehicleColors.Where(item => dataContext.VehicleColor.All(t => t.Id != item.Id)).ToList();
             if (toInsert.Any())
             {
                 InsertValues(dataContext, "VehicleColor", toInsert);
@@ -219,7 +217,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
                 }
             });
 
-            var toInsert = masterData.VehicleMakes.Where(item => { return dataContext.VehicleMake.All(t => t.Id != item.Id); }).ToList();
+            var toInsert = masterData.VehicleMakes.Where(item => dataContext.VehicleMake.All(t => t.Id != item.Id)).ToList();
             if (toInsert.Any())
             {
                 InsertValues(dataContext, "VehicleMake", toInsert.Cast<IdName>().ToList());

@@ -64,7 +64,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
                 {
                     await this.RaiseAlarm(feedItem).ContinueWith(result =>
                             {
-                                if (result.Status == System.Threading.Tasks.TaskStatus.Faulted && result.Exception != null)
+                                if (result.Status == TaskStatus.Faulted && result.Exception != null)
                                 {
                                     Logger.LogError(result.Exception.GetBaseException());
                                 }
@@ -87,9 +87,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
 
         public void SubscribeClient()
         {
-            var operationContext = OperationContext.Current;
-
-            var channel = operationContext.GetCallbackChannel<IClientCallback>();
+            var channel = OperationContext.Current.GetCallbackChannel<IClientCallback>();
 
             if (!this.CallbackChannels.Contains(channel))
             {
@@ -99,9 +97,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
 
         public void UnSubscribeClient()
         {
-            var operationContext = OperationContext.Current;
-
-            var channel = operationContext.GetCallbackChannel<IClientCallback>();
+            var channel = OperationContext.Current.GetCallbackChannel<IClientCallback>();
 
             if (this.CallbackChannels.Contains(channel))
             {

@@ -230,8 +230,7 @@ namespace Eldanix.XProtectIntegration.EventServerPlugin
 
             if (DiskSpace <= databaseFileSize * 1.5)
             {
-                var timeNow = DateTime.Now;
-                var time = timeNow - lastWarning;
+                var time = DateTime.Now - lastWarning;
                 if (time.TotalHours >= 4)
                 {
                     SendWarning();

@@ -14,9 +14,7 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin
 
         private static async void LoadFrameAsync(LprDataFeedInfo lprDataFeedInfo, IDataRetrieveService channel)
         {
-            var dataInfo = lprDataFeedInfo;
-
-            dataInfo.Frame = await Task.Run(() =>
+            lprDataFeedInfo.Frame = await Task.Run(() =>
             {
                 try
                 {
@@ -35,9 +33,7 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin
 
         private static async void LoadImageAsync(LprDataFeedInfo lprDataFeedInfo, IDataRetrieveService channel)
         {
-            var dataInfo = lprDataFeedInfo;
-
-            dataInfo.Image = await Task.Run(() =>
+            lprDataFeedInfo.Image = await Task.Run(() =>
             {
                 try
                 {

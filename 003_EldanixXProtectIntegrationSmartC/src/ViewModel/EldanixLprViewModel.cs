@@ -273,7 +273,7 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
         {
             if(feedUpdateTimer != null)
             {
-                feedUpdateTimer.Elapsed -= new ElapsedEventHandler(feedUpdateTimerElapsed);
+                feedUpdateTimer.Elapsed -= feedUpdateTimerElapsed;
                 feedUpdateTimer.Stop();
             }
             if (feedReceiver != null)
@@ -341,7 +341,7 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
                     MessageBox.Show("Cannot Init ELDANIX Search service\n\r" + ex.GetaAllMessages(), "Eldanix Plugin", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 
-                feedUpdateTimer.Elapsed += new ElapsedEventHandler(feedUpdateTimerElapsed);
+                feedUpdateTimer.Elapsed += feedUpdateTimerElapsed;
                 feedUpdateTimer.Start();
             }
             catch (Exception e)
