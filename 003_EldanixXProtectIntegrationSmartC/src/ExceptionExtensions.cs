@@ -34,7 +34,7 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin
             }
         }
 
-        public static string GetaAllMessages(this Exception exception)
+        public static string GetAllMessages(this Exception exception)
         {
             var messages = new List<string>();
             for (var current = exception; current != null; current = current.InnerException)

@@ -316,7 +316,7 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show("Cannot Init ELDANIX Status receiver\n\r" + ex.GetaAllMessages(), "Eldanix Plugin", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    MessageBox.Show("Cannot Init ELDANIX Status receiver\n\r" + ex.GetAllMessages(), "Eldanix Plugin", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
 
                 try
@@ -327,7 +327,7 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
                 catch (Exception ex)
                 {
                     IsFeedInitialized = false;
-                    MessageBox.Show("Cannot Init ELDANIX Feed service\n\r" + ex.GetaAllMessages(), "Eldanix Plugin", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    MessageBox.Show("Cannot Init ELDANIX Feed service\n\r" + ex.GetAllMessages(), "Eldanix Plugin", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
 
                 try
@@ -338,7 +338,7 @@ namespace Eldanix.XProtectIntegration.SmartClientPlugin.ViewModel
                 catch (Exception ex)
                 {
                     IsSearchInitialized = false;
-                    MessageBox.Show("Cannot Init ELDANIX Search service\n\r" + ex.GetaAllMessages(), "Eldanix Plugin", MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show("Cannot Init ELDANIX Search service\n\r" + ex.GetAllMessages(), "Eldanix Plugin", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 
                 feedUpdateTimer.Elapsed += feedUpdateTimerElapsed;
